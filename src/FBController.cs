@@ -5,6 +5,7 @@ using Parse;
 using System.Collections.Generic;
 using UnityEngine.UI;
 using System;
+using Facebook;
 
 /// <summary>
 /// Signs in through the Facebook SDK, links that account to a Parse user, then writes the player's

@@ -507,6 +507,7 @@ public class GameController : MonoBehaviour {
 				boardLineColors = 0;
 				if (!doIHaveATurn) {
 					colorOpponentsField (board, RowLength, ColumnLength, brd, firstColor, secondColor);
+					AppData.OpponentScore = AppData.MaxScore - AppData.MyScore;
 					AppData.GameOver=true;
 				} else {
 					doIHaveATurn=false;

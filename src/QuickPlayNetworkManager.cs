@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class QuickPlayNetworkManager : NetworkManager
+{
+    public bool isSearchingGame;
+    public void QuickPlay() { }
+}
