@@ -49,6 +49,11 @@ namespace Host
             menu.ConnectionLostDialog = Obj("ConnectionLostDialog", canvas, false);
             Label("Title", menu.ConnectionLostDialog, "Connection lost");
             Btn("ConnectionLostContinue", menu.ConnectionLostDialog, menu.ConnectionLostContinue, "Continue");
+
+            QuickPlayNetworkManager quickPlay = menu.QuickPlayNetworkManager.GetComponent<QuickPlayNetworkManager>();
+            quickPlay.Loading = menu.Loading;
+            quickPlay.OpponentFoundDialog = menu.OpponentFoundDialog;
+            quickPlay.OpponentFoundDialogPlayerFrame = menu.OpponentFoundDialogPlayerFrame;
         }
     }
 }

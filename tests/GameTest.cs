@@ -32,7 +32,12 @@ public abstract class GameTest : IDisposable
         UnityEngine.Random.InitState(7);
     }
 
-    public virtual void Dispose() { Engine.Reset(); }
+    public virtual void Dispose()
+    {
+        Engine.Reset();
+        try { Directory.Delete(Dir, true); }
+        catch (IOException) { }
+    }
 
     protected static void SetFacebookUser(string id, string name, string friends = null)
     {

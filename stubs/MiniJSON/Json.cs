@@ -1,6 +1,5 @@
-// Stand-in for Facebook's MiniJSON: objects as Dictionary<string, object>, arrays as List<object>, numbers as long or double, via System.Text.Json.
+// Stand-in for Facebook's MiniJSON: parses JSON into Dictionary<string, object>, List<object>, long or double, via System.Text.Json.
 using System.Collections.Generic;
-using System.Text.Encodings.Web;
 using System.Text.Json;
 
 namespace Facebook.MiniJSON
@@ -36,11 +35,6 @@ namespace Facebook.MiniJSON
                 case JsonValueKind.False: return false;
                 default: return null;
             }
-        }
-
-        public static string Serialize(object obj)
-        {
-            return JsonSerializer.Serialize(obj, new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping });
         }
     }
 }

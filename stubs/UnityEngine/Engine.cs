@@ -106,7 +106,8 @@ namespace UnityEngine
             {
                 string level = pendingLevel;
                 pendingLevel = null;
-                LoadScene(level);
+                if (Scenes.ContainsKey(level)) LoadScene(level);
+                else Debug.Log("Level '" + level + "' couldn't be loaded: it is not in the build");
             }
         }
 
