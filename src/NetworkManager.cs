@@ -16,7 +16,7 @@ public class NetworkManager : MonoBehaviour
     protected const string GAME_TYPE = "GameType";
     private const string READY = "Ready";
 
-    void Start()
+    protected virtual void Start()
     {
         InitMasterServer();
     }

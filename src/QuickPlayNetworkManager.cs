@@ -8,6 +8,11 @@ public class QuickPlayNetworkManager : NetworkManager
 {
     public bool isSearchingGame;
 
+    // Quick play connects when a search starts, not with the menu.
+    protected override void Start()
+    {
+    }
+
     public void QuickPlay()
     {
         Camera.main.GetComponent<MenuController>().WaitingState();

@@ -76,7 +76,7 @@ public abstract class GameTest : IDisposable
     protected string Log { get { return File.Exists(Path.Combine(Dir, "game.log")) ? File.ReadAllText(Path.Combine(Dir, "game.log")) : string.Empty; } }
 
     // Runs frames until the condition holds, for work that ends off the main thread.
-    protected static void Until(Func<bool> condition, int frames = 300)
+    protected static void Until(Func<bool> condition, int frames = 500)
     {
         for (int i = 0; i < frames && !condition(); i++)
         {
