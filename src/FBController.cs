@@ -30,6 +30,7 @@ public class FBController : MonoBehaviour {
 
 	void Start()
 	{
+		message = field.GetComponent<InputField>();
 	}
 
 	public void FacebookLogin()
@@ -189,7 +190,9 @@ public class FBController : MonoBehaviour {
 
 	// Update is called once per frame
 	void Update () {
-	
+		if (refresh)
+			message.text = messageShow;
+		refresh = false;
 	}
 
 	public void LoginTest()

@@ -65,13 +65,20 @@ namespace UnityEngine.Events
         }
 
         internal abstract void CopyListeners();
+
+        // A listener's exception is logged and the others still run, as in the player.
+        protected static void Run(System.Action call)
+        {
+            try { call(); }
+            catch (System.Exception e) { Debug.LogException(e); }
+        }
     }
 
     public class UnityEvent : UnityEventBase
     {
         List<UnityAction> listeners = new List<UnityAction>();
         public void AddListener(UnityAction call) { listeners.Add(call); }
-        public void Invoke() { foreach (UnityAction call in listeners.ToArray()) call(); }
+        public void Invoke() { foreach (UnityAction call in listeners.ToArray()) Run(() => call()); }
         internal override void CopyListeners() { listeners = new List<UnityAction>(listeners); }
     }
 
@@ -79,7 +86,7 @@ namespace UnityEngine.Events
     {
         List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) { listeners.Add(call); }
-        public void Invoke(T0 arg0) { foreach (UnityAction<T0> call in listeners.ToArray()) call(arg0); }
+        public void Invoke(T0 arg0) { foreach (UnityAction<T0> call in listeners.ToArray()) Run(() => call(arg0)); }
         internal override void CopyListeners() { listeners = new List<UnityAction<T0>>(listeners); }
     }
 }
