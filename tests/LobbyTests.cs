@@ -88,6 +88,7 @@ public class LobbyTests : NetworkTest
     {
         using Peer alpha = HostRoom("Alpha", "", "Ann"), beta = HostRoom("beta", "secret", "Bea"), quick = HostRoom("Quick", "", "Q", AppData.GAME_TYPE_QUICK_PLAY);
         OpenLobby();
+        Until(() => PhotonNetwork.GetRoomList().Length == 3);
         Click("JoinGame");
         Assert.Equal(new[] { "Alpha", "beta" }, ListedServers());
 

@@ -13,7 +13,11 @@ public abstract class NetworkTest : GameTest
 {
     protected readonly Relay Cloud = Relay.Start(0);
 
-    protected NetworkTest() { Environment.SetEnvironmentVariable("PHOTON_CLOUD", "localhost:" + Cloud.Port); }
+    protected NetworkTest()
+    {
+        PhotonNetwork.Disconnect();
+        Environment.SetEnvironmentVariable("PHOTON_CLOUD", "localhost:" + Cloud.Port);
+    }
 
     public override void Dispose()
     {
