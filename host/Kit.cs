@@ -93,6 +93,35 @@ namespace Host
 
         static GoogleAnalyticsV3 Analytics() { return Obj("GAv3").AddComponent<GoogleAnalyticsV3>(); }
 
+        // The dialogs of the network scenes: an opponent found (Menu, Lobby), the opponent disconnected and the connection lost.
+        static GameObject OpponentFoundDialog(GameObject canvas, UnityAction accept, UnityAction decline, out GameObject frame)
+        {
+            GameObject dialog = Obj("OpponentFoundDialog", canvas, false);
+            Label("Title", dialog, "Opponent found");
+            frame = OpponentFrame("PlayerFrame", dialog, "Player1Name", "Rating", "Player1Image");
+            Label("AcceptText", dialog, "Waiting for the opponent to accept...", false);
+            Btn("Accept", dialog, accept, "Accept");
+            Btn("Decline", dialog, decline, "Decline");
+            return dialog;
+        }
+
+        static GameObject DisconnectedDialog(GameObject canvas, UnityAction onContinue, out GameObject frame)
+        {
+            GameObject dialog = Obj("OpponnentDisconectedDialog", canvas, false);
+            Label("Title", dialog, "Opponent disconnected");
+            frame = OpponentFrame("PlayerFrame", dialog, "DisconectedPlayerName", "DisconectedRating", "DisconectedPlayerImage");
+            Btn("DisconnectedContinue", dialog, onContinue, "Continue");
+            return dialog;
+        }
+
+        static GameObject ConnectionLostDialog(GameObject canvas, UnityAction onContinue)
+        {
+            GameObject dialog = Obj("ConnectionLostDialog", canvas, false);
+            Label("Title", dialog, "Connection lost");
+            Btn("ConnectionLostContinue", dialog, onContinue, "Continue");
+            return dialog;
+        }
+
         // The opponent frames the network dialogs share: name, rating and picture.
         static GameObject OpponentFrame(string name, GameObject parent, string nameText, string ratingText, string image)
         {

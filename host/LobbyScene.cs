@@ -45,21 +45,10 @@ namespace Host
             Label("LoadingText", lobby.Loading, "Waiting for an opponent...");
             Btn("Cancel", lobby.Loading, lobby.LobbyLoadingCancel, "Cancel");
 
-            network.OpponentFoundDialog = lobby.OpponentFoundDialog = Obj("OpponentFoundDialog", canvas, false);
-            Label("Title", lobby.OpponentFoundDialog, "Opponent found");
-            network.OpponentFoundDialogPlayerFrame = lobby.OpponentFoundDialogPlayerFrame = OpponentFrame("PlayerFrame", lobby.OpponentFoundDialog, "Player1Name", "Rating", "Player1Image");
-            Label("AcceptText", lobby.OpponentFoundDialog, "Waiting for the opponent to accept...", false);
-            Btn("Accept", lobby.OpponentFoundDialog, lobby.OpponentFoundAcceptClick, "Accept");
-            Btn("Decline", lobby.OpponentFoundDialog, lobby.OpponentFoundDeclineClick, "Decline");
-
-            lobby.OpponnentDisconectedDialog = Obj("OpponnentDisconectedDialog", canvas, false);
-            Label("Title", lobby.OpponnentDisconectedDialog, "Opponent disconnected");
-            lobby.OpponentDiscnonectedDialogPlayerFrame = OpponentFrame("PlayerFrame", lobby.OpponnentDisconectedDialog, "DisconectedPlayerName", "DisconectedRating", "DisconectedPlayerImage");
-            Btn("DisconnectedContinue", lobby.OpponnentDisconectedDialog, lobby.OpponentDisconectedContinue, "Continue");
-
-            lobby.ConnectionLostDialog = Obj("ConnectionLostDialog", canvas, false);
-            Label("Title", lobby.ConnectionLostDialog, "Connection lost");
-            Btn("ConnectionLostContinue", lobby.ConnectionLostDialog, lobby.ConnectionLostContinue, "Continue");
+            network.OpponentFoundDialog = lobby.OpponentFoundDialog = OpponentFoundDialog(canvas, lobby.OpponentFoundAcceptClick, lobby.OpponentFoundDeclineClick, out lobby.OpponentFoundDialogPlayerFrame);
+            network.OpponentFoundDialogPlayerFrame = lobby.OpponentFoundDialogPlayerFrame;
+            lobby.OpponnentDisconectedDialog = DisconnectedDialog(canvas, lobby.OpponentDisconectedContinue, out lobby.OpponentDiscnonectedDialogPlayerFrame);
+            lobby.ConnectionLostDialog = ConnectionLostDialog(canvas, lobby.ConnectionLostContinue);
         }
 
         // A server list item: tagged by whether it asks for a password, with the room it joins.

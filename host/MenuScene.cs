@@ -34,21 +34,9 @@ namespace Host
             Label("LoadingText", menu.Loading, "Searching for an opponent...");
             Btn("CancelWaiting", menu.Loading, menu.CancelWaiting, "Cancel");
 
-            menu.OpponentFoundDialog = Obj("OpponentFoundDialog", canvas, false);
-            Label("Title", menu.OpponentFoundDialog, "Opponent found");
-            menu.OpponentFoundDialogPlayerFrame = OpponentFrame("PlayerFrame", menu.OpponentFoundDialog, "Player1Name", "Rating", "Player1Image");
-            Label("AcceptText", menu.OpponentFoundDialog, "Waiting for the opponent to accept...", false);
-            Btn("Accept", menu.OpponentFoundDialog, menu.OpponentFoundAccept, "Accept");
-            Btn("Decline", menu.OpponentFoundDialog, menu.OpponentFoundDecline, "Decline");
-
-            menu.OpponnentDisconectedDialog = Obj("OpponnentDisconectedDialog", canvas, false);
-            Label("Title", menu.OpponnentDisconectedDialog, "Opponent disconnected");
-            menu.OpponentDiscnonectedDialogPlayerFrame = OpponentFrame("PlayerFrame", menu.OpponnentDisconectedDialog, "DisconectedPlayerName", "DisconectedRating", "DisconectedPlayerImage");
-            Btn("DisconnectedContinue", menu.OpponnentDisconectedDialog, menu.OpponentDisconectedContinue, "Continue");
-
-            menu.ConnectionLostDialog = Obj("ConnectionLostDialog", canvas, false);
-            Label("Title", menu.ConnectionLostDialog, "Connection lost");
-            Btn("ConnectionLostContinue", menu.ConnectionLostDialog, menu.ConnectionLostContinue, "Continue");
+            menu.OpponentFoundDialog = OpponentFoundDialog(canvas, menu.OpponentFoundAccept, menu.OpponentFoundDecline, out menu.OpponentFoundDialogPlayerFrame);
+            menu.OpponnentDisconectedDialog = DisconnectedDialog(canvas, menu.OpponentDisconectedContinue, out menu.OpponentDiscnonectedDialogPlayerFrame);
+            menu.ConnectionLostDialog = ConnectionLostDialog(canvas, menu.ConnectionLostContinue);
 
             QuickPlayNetworkManager quickPlay = menu.QuickPlayNetworkManager.GetComponent<QuickPlayNetworkManager>();
             quickPlay.Loading = menu.Loading;

@@ -55,13 +55,8 @@ namespace Host
             Btn("Menu", game.GameOverDialog, game.DialogMenu, "Menu");
             Btn("Share", game.GameOverDialog, game.DialogShare, "Share");
 
-            game.OpponnentDisconectedDialog = Obj("OpponnentDisconectedDialog", canvas, false);
-            Label("Title", game.OpponnentDisconectedDialog, "Opponent disconnected");
-            game.OpponentDiscnonectedDialogPlayerFrame = OpponentFrame("PlayerFrame", game.OpponnentDisconectedDialog, "DisconectedPlayerName", "DisconectedRating", "DisconectedPlayerImage");
-            Btn("Continue", game.OpponnentDisconectedDialog, game.OpponentLeftContinueClick, "Continue");
-            game.ConnectionLostDialog = Obj("ConnectionLostDialog", canvas, false);
-            Label("Title", game.ConnectionLostDialog, "Connection lost");
-            Btn("Continue", game.ConnectionLostDialog, game.ConnectionLostContinue, "Continue");
+            game.OpponnentDisconectedDialog = DisconnectedDialog(canvas, game.OpponentLeftContinueClick, out game.OpponentDiscnonectedDialogPlayerFrame);
+            game.ConnectionLostDialog = ConnectionLostDialog(canvas, game.ConnectionLostContinue);
 
             game.ShareDialog = Obj("ShareDialog", canvas, false);
             Label("CallbackText", game.ShareDialog, string.Empty);

@@ -210,7 +210,7 @@ public class NetworkGameTests : NetworkTest
             peer.Send("{\"op\":\"leave\"}");
             Until(() => Shown("OpponnentDisconectedDialog"));
             Assert.Equal("Bob", TextOf("OpponnentDisconectedDialog/PlayerFrame/DisconectedPlayerName"));
-            Click("Continue");
+            Click("DisconnectedContinue");
         }
         else
         {
