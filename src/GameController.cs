@@ -322,7 +322,7 @@ public class GameController : MonoBehaviour {
 	void PhotoUploadCallback(FBResult result){
 		
 		
-		if (result != null) {
+		if (result != null && string.IsNullOrEmpty (result.Error)) {
 			
 			Debug.Log ("Cesit Unda Atvirtuliyo");
 			Debug.Log (result.Text);

@@ -46,6 +46,7 @@ public class NetworkGameController : MonoBehaviour {
     public Image Player1Timer;
     public Image Player2Timer;
     private bool TimeFireUp;
+    private bool OpponentLeftFireUp;
     GameObject[] buttons;
     GameObject[] fakeButtons;
     public GameObject AudioManager;
@@ -160,6 +161,7 @@ public class NetworkGameController : MonoBehaviour {
         Player1Score.text = "0";
         Player2Score.text = "0";
         TimeFireUp = false;
+        OpponentLeftFireUp = false;
         // Match state is stored in static AppData and carries over between scenes, so it is reset
         // here before each match.
         AppData.GameOver = false;
@@ -177,10 +179,13 @@ public class NetworkGameController : MonoBehaviour {
         JSONObject gameStateJSON = new JSONObject(JSONObject.Type.OBJECT);
         gameStateJSON.AddField("MyRating", AppData.MyRating);
         gameStateJSON.AddField("OpponentRating", AppData.OpponentRating);
-        // The ratings from before the match are written to the current Parse user, if one is
-        // logged in.
-        if (ParseUser.CurrentUser != null)
+        // For a rated match the ratings from before it are saved on the current Parse user, if one
+        // is logged in, so a match left unfinished is settled as a loss on the next sign-in.
+        if (ParseUser.CurrentUser != null && AppData.IsRatedGame)
+        {
             ParseUser.CurrentUser["gameState"] = gameStateJSON.print(false);
+            ParseUser.CurrentUser.SaveAsync();
+        }
     }
 
     public void Exit()
@@ -263,9 +268,8 @@ public class NetworkGameController : MonoBehaviour {
 
     void PhotoUploadCallback(FBResult result)
     {
-        // Any non-null result is reported as shared; a Graph API error carried inside the result
-        // is not checked here.
-        if (result != null)
+        // A result that carries a Graph API error takes the failure branch.
+        if (result != null && string.IsNullOrEmpty(result.Error))
         {
             Debug.Log("Cesit Unda Atvirtuliyo");
             Debug.Log(result.Text);
@@ -529,8 +533,8 @@ public class NetworkGameController : MonoBehaviour {
         {
             Debug.Log("Opponent Turn Timer Shit");
             TimerTick(AppData.OpponentTimerImage);
-            // This check has no latch, so while the opponent's timer sits at 0 it runs every frame
-            // and queues a new OpponentLeftGame call three seconds out each time.
+            // OpponentLeftFireUp queues the grace once per match, and not once the game is over; a
+            // game over the opponent reports within the grace cancels it.
             if (AppData.OpponentTimerImage.fillAmount == 0)
             {
                 // A timed-out opponent who has already reported their own game over counts as a
@@ -540,10 +544,12 @@ public class NetworkGameController : MonoBehaviour {
                     AppData.OpponentScore = 0;
                     AppData.MyScore = AppData.MaxScore;
                     AppData.GameOver = true;
+                    CancelInvoke("OpponentLeftGame");
                 }
-                else
+                else if (!OpponentLeftFireUp && !AppData.GameOver)
                 {
                     Invoke("OpponentLeftGame", 3f);
+                    OpponentLeftFireUp = true;
                 }
             }
         }

@@ -9,7 +9,6 @@ using Xunit;
 // Rated play searches through Photon once signed in, so these run with the cloud stand-in.
 public class FacebookTests : NetworkTest
 {
-    static ParseUser Stored { get { return ParseUser.Query.FindAsync().Result.Single(); } }
     static string Status { get { return Find("Canvas/Status").GetComponent<InputField>().text; } }
 
     [Fact]
@@ -94,9 +93,6 @@ public class FacebookTests : NetworkTest
     [Fact]
     public void ShareInGameScenePostsTheScreenshotAndSaysSoForThreeSeconds()
     {
-        SetFacebookUser("100", "Ann");
-        FB.Init(null, null);
-        FB.Login("publish_actions", r => { });
         Played();
         AppData.CpuMode = 3;
         Load("GameScene");
@@ -104,6 +100,13 @@ public class FacebookTests : NetworkTest
         Player.Frames(2);
         Assert.True(Shown("GameOverDialog"));
 
+        // Signed out, the post fails and says so.
+        Click("Share");
+        Assert.DoesNotContain("FB photo posted", Log);
+        Assert.Equal(AppData.SHARED_UNSUCCESSFULLY_TXT, TextOf("ShareDialog/CallbackText"));
+
+        SetFacebookUser("100", "Ann");
+        FB.Login("publish_actions", r => { });
         Click("Share");
         Assert.Matches("FB photo posted: \\d+ bytes, message \"Link\"", Log);
         Assert.Equal(AppData.SHARED_SUCCESSFULLY_TXT, TextOf("ShareDialog/CallbackText"));

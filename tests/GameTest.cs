@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using Host;
 using Parse;
@@ -73,6 +74,7 @@ public abstract class GameTest : IDisposable
     protected static bool Shown(string path) { return Find(path)?.activeInHierarchy == true; }
     protected static string TextOf(string path) { return Find(path).GetComponent<Text>().text; }
     protected static string SpriteOf(string path) { return Find(path).GetComponent<Image>().sprite.name; }
+    protected static ParseUser Stored { get { return ParseUser.Query.FindAsync().Result.Single(); } }
     protected string Log { get { return File.Exists(Path.Combine(Dir, "game.log")) ? File.ReadAllText(Path.Combine(Dir, "game.log")) : string.Empty; } }
 
     // Runs frames until the condition holds, for work that ends off the main thread.

@@ -184,16 +184,53 @@ public class NetworkGameTests : NetworkTest
         Assert.Equal(5, ColorAt(5, 5));
     }
 
+    // The opponent's timer runs out here before its game over arrives, within the three-second grace.
     [Fact]
     public void OpponentsTimerRunningOutAfterItReportedGameOverWins()
     {
         Start(host: true);
         Click("Color_" + Colors[Enumerable.Range(0, 6).First(c => c != ColorAt(0, 0) && c != ColorAt(11, 11))]);
+        Player.Frames(31, 1f);
         Rpc("GameOverRPC", true);
         Until(() => AppData.OpponentHasGameOver);
-        Assert.False(Shown("GameOverDialog"));
-        Player.Frames(4, 10f);
         AssertResult("YOU WON!", 144, 0);
+        Player.Frames(5, 1f);
+        Assert.False(Shown("OpponnentDisconectedDialog"));
+    }
+
+    [Fact]
+    public void OpponentsTimerRunningOutWithNoGameOverShowsItLeftOnceAfterTheGrace()
+    {
+        Start(host: true);
+        Click("Color_" + Colors[Enumerable.Range(0, 6).First(c => c != ColorAt(0, 0) && c != ColorAt(11, 11))]);
+        Player.Frames(31, 1f);
+        Assert.False(Shown("OpponnentDisconectedDialog"));
+        Player.Frames(3, 1f);
+        Click("DisconnectedContinue");
+        AssertResult("YOU WON!", 144, 0);
+        Player.Frames(40, 1f);
+        Assert.False(Shown("OpponnentDisconectedDialog"));
+    }
+
+    [Theory]
+    [InlineData(false, 1000)]
+    [InlineData(true, 984)]
+    public void OnlyARatedGameLeftUnfinishedIsStoredAndSettledAsALossOnTheNextSignIn(bool rated, int rating)
+    {
+        SetFacebookUser("10", "Ann");
+        ParseFacebookUtils.LogInAsync("10", null, default).Wait();
+        ParseUser.CurrentUser["name"] = "Ann";
+        ParseUser.CurrentUser["rank"] = 1000;
+        ParseUser.CurrentUser["userid"] = "10";
+        ParseUser.CurrentUser.SaveAsync().Wait();
+        Start(host: true, rated: rated);
+        Until(() => Stored.ContainsKey("gameState") == rated);
+
+        Load("Menu");
+        Click("LeaderBoard");
+        Click("LeaderBoard");
+        Until(() => Application.loadedLevelName == "LeaderBoards");
+        Assert.Equal((rating, rating), (AppData.MyRating, Stored.Get<int>("rank")));
     }
 
     [Theory]
@@ -222,6 +259,6 @@ public class NetworkGameTests : NetworkTest
         Assert.Equal(change, TextOf("GameOverDialog/RatingChange"));
         Assert.Equal(rating.ToString(), TextOf("GameOverDialog/DialogPlayer1Frame/Rating"));
         Until(() => AppData.ScoreUpdatedSuccessfully);
-        Assert.Equal(rating, ParseUser.Query.FindAsync().Result.Single().Get<int>("rank"));
+        Assert.Equal(rating, Stored.Get<int>("rank"));
     }
 }
