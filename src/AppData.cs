@@ -175,6 +175,8 @@ public class AppData : MonoBehaviour
 
     public static bool ScoreUpdatedSuccessfully = false;
 
+    public static bool UserParametersSaved = false;
+
     public static bool RatedGameClick = false;
 
     public static int FacebookFriendsOffset = 0;
@@ -213,6 +215,22 @@ public class AppData : MonoBehaviour
         float winner = 1f / (1 + Mathf.Pow(10f, ((ratingB - ratingA) / 400f)));
 
         return (int)(ratingA + 32 * (win - winner));
+    }
+
+    /// <summary>
+    /// A hosted game lists its password's SHA-256 hash in the lobby, so no client can read the password; an empty
+    /// password stays empty and keeps the game unlocked.
+    /// </summary>
+    public static string HashPassword(string password)
+    {
+        if (password == string.Empty)
+        {
+            return password;
+        }
+        using (System.Security.Cryptography.SHA256 sha = System.Security.Cryptography.SHA256.Create())
+        {
+            return BitConverter.ToString(sha.ComputeHash(System.Text.Encoding.UTF8.GetBytes(password)));
+        }
     }
 
 
@@ -273,6 +291,11 @@ public class AppData : MonoBehaviour
                     www.Dispose();
                     www = null;
                 }
+            }
+            else
+            {
+                www.Dispose();
+                www = null;
             }
         }
         else
@@ -348,7 +371,8 @@ public class AppData : MonoBehaviour
 
                 ParseUser.LogOut();
                 Debug.Log("Unknown error. Try again later.");
-                Debug.Log("" + t.Exception.InnerExceptions[0].Message);
+                if (t.IsFaulted)
+                    Debug.Log("" + t.Exception.InnerExceptions[0].Message);
             }
             else
             {
@@ -368,11 +392,10 @@ public class AppData : MonoBehaviour
                                 else
                                 {
                                     Debug.Log("Name and Rank Updated");
-                                    // The local prefs are written only after the save succeeds,
-                                    // using the values read back from the user record.
-                                    SaveUserParameters(ParseUser.CurrentUser.Get<string>("name"),
-                                                        ParseUser.CurrentUser.Get<int>("rank"),
-                                                        ParseUser.CurrentUser.Get<string>("userid"));
+                                    // The local prefs are written only after the save succeeds; this
+                                    // runs off the main thread, where PlayerPrefs can't be called, so
+                                    // the menu's Update writes them.
+                                    UserParametersSaved = true;
                                 }
                             });
                 }
@@ -402,9 +425,10 @@ public class AppData : MonoBehaviour
                 shouldSaveUser = true;
             }
 
-            // MyRating is taken from the cloud "rank", overwriting any local value; this reads
-            // "rank" without checking that the key exists.
-            MyRating = ParseUser.CurrentUser.Get<int>("rank");
+            // MyRating is taken from the cloud "rank", overwriting any local value; a record with no
+            // "rank" keeps the local one.
+            if (ParseUser.CurrentUser.ContainsKey("rank"))
+                MyRating = ParseUser.CurrentUser.Get<int>("rank");
 
             string gameState = null;
             if (ParseUser.CurrentUser.ContainsKey("gameState"))
@@ -436,6 +460,7 @@ public class AppData : MonoBehaviour
                     if (t.IsCanceled || t.IsFaulted)
                     {
                         Debug.Log("Shit !");
+                        ParseUser.CurrentUser["gameState"] = gameState;
                     }
                     else
                     {

@@ -75,7 +75,7 @@ public class BoardController : MonoBehaviour
             startingMargin = 460f;
             gameColorMargin = 54.0f;
             floodObjectScale = 1.4f;
-            Colors = SmallBoardColors;
+            Colors = MediumBoardColors;
         }
         else if (AppData.BoardSize == 2)
         {
@@ -85,7 +85,7 @@ public class BoardController : MonoBehaviour
             startingMargin = 460f;
             gameColorMargin = 40.0f;
             floodObjectScale = 1.08f;
-            Colors = SmallBoardColors;
+            Colors = LargeBoardColors;
         }
     }
 

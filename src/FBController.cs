@@ -90,7 +90,8 @@ public class FBController : MonoBehaviour {
 				{
 					ParseUser.LogOut();
 					OnFail("Unknown error. Try again later.");
-					OnFail(t.Exception.InnerExceptions[0].Message);
+					if (t.IsFaulted)
+						OnFail(t.Exception.InnerExceptions[0].Message);
 				} 
 				else
 				{
@@ -104,7 +105,7 @@ public class FBController : MonoBehaviour {
 	void OnSuccessfulSingup()
 	{
 		Debug.Log("User is logged in");
-		message.text = "User is logged in";
+		messageText = "User is logged in";
 
 		FB.API("me?fields=id,name",HttpMethod.GET,OnApiResult, null);
 		refresh = true;
@@ -221,7 +222,7 @@ public class FBController : MonoBehaviour {
 		obj.SaveAsync().ContinueWith (t => {
 			if(t.IsCanceled || t.IsFaulted)
 			{
-
+				OnFail("Unknown error. Try again later.");
 			}
 		});
 	}

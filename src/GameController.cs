@@ -390,7 +390,7 @@ public class GameController : MonoBehaviour {
 		// Escape ignores the game-over and exit dialogs while the interstitial has not finished,
 		// so the ad cannot be skipped through the menu.
 		if (Input.GetKeyDown (KeyCode.Escape)) {
-			if (!isDialogPoped) {
+			if (!isDialogPoped && !ExitDialogIsOn && !GameOverDialog.activeSelf) {
 				Exit ();
 			} else {
 				if(!AppData.ChartBoostAddFinished){
@@ -425,6 +425,7 @@ public class GameController : MonoBehaviour {
 				buttons [i].GetComponent<Animator>().SetBool("play", false);
 				if (i != firstColor && i != secondColor) {
 					buttons [i].SetActive (true);
+					fakeButtons [i].SetActive (false);
 				} 
 			}
 			fakeButtons [firstColor].SetActive (true);
@@ -686,9 +687,9 @@ public class GameController : MonoBehaviour {
 		
 		InvalidColorDialog.transform.FindChild("ErrorText").GetComponent<Text>().text=erText;
 		InvalidColorDialog.SetActive(true);
-		// CancelInvoke with no arguments cancels every pending Invoke on this component, including
-		// HidePlayerTips. This keeps an earlier hide timer from closing the new warning too early.
-		CancelInvoke ();
+		// Only the earlier warning's hide timer is cancelled, so it cannot close the new warning too early;
+		// HidePlayerTips stays pending.
+		CancelInvoke ("DeactivateInvalidColorDialog");
 		Invoke ("DeactivateInvalidColorDialog", 1);
 	}
 

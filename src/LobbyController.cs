@@ -161,7 +161,7 @@ public class LobbyController : MonoBehaviour
 		
 		password = PasswordDialogInputField.text;
 		
-		if( password == protectedServer.customProperties["Password"].ToString() )
+		if( AppData.HashPassword(password) == protectedServer.customProperties["Password"].ToString() )
 		{
 			IsPasswordDialogOn = false;
 			JoinServer (protectedServer);

@@ -213,6 +213,16 @@ public class MenuController : MonoBehaviour {
             PhotonNetwork.LeaveRoom();
         }
 
+        // A first login's saved name and rank go to the prefs here, on the main thread, using the values read
+        // back from the user record.
+        if (AppData.UserParametersSaved)
+        {
+            AppData.UserParametersSaved = false;
+            AppData.SaveUserParameters(ParseUser.CurrentUser.Get<string>("name"),
+                                       ParseUser.CurrentUser.Get<int>("rank"),
+                                       ParseUser.CurrentUser.Get<string>("userid"));
+        }
+
         // SyncIsDone is cleared before acting so the rated match or leaderboard load starts only
         // once per sync. IsRatedGame chooses which: RatedGame sets it true, and LeaderBoard sets
         // it false.
@@ -541,8 +551,9 @@ public class MenuController : MonoBehaviour {
                 {
                     if (t.IsCanceled || t.IsFaulted)
                     {
-                        // Save failed
+                        // Save failed: the gameState goes back on the user, so the next sync applies it again
                         Debug.Log("Shit !");
+                        ParseUser.CurrentUser["gameState"] = gameState;
                     }
                     else
                     {

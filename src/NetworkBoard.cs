@@ -137,7 +137,7 @@ public class NetworkBoard : MonoBehaviour
         {
             for (int j = 0; j < ColumnLength; j++)
             {
-                playerController.ChangeBoardColor(board[i, j].GetComponent<FloodObject>().Color, i, j);
+                playerController.ChangeBoardColor(board[i, j].transform.Find("FloodObjectNew").gameObject.GetComponent<FloodObject>().Color, i, j);
             }
         }
     }

@@ -484,6 +484,7 @@ public class NetworkGameController : MonoBehaviour {
             if (i != firstColorButton && i != secondColorButton)
             {
                 buttons[i].SetActive(true);
+                fakeButtons[i].SetActive(false);
             }
         }
 
@@ -706,7 +707,7 @@ public class NetworkGameController : MonoBehaviour {
             if (info == NetworkDisconnection.LostConnection)
             {
                 Debug.Log("Lost connection to the server");
-                ShowDialog();
+                StartCoroutine("TakeScreenshot");
             }
             else
             {
@@ -724,12 +725,12 @@ public class NetworkGameController : MonoBehaviour {
 
     void OnConnectionFail(DisconnectCause cause)
     {
-        // A drop caused by the server or by an exception goes straight to the result dialog, while
+        // A drop caused by the server or by an exception goes to the result dialog (captured first, for Share), while
         // a timeout first offers the connection-lost dialog.
         if (cause == DisconnectCause.DisconnectByServer || cause == DisconnectCause.DisconnectByServerLogic || cause == DisconnectCause.Exception)
         {
             Debug.Log("Gavarda an Gaagdes");
-            ShowDialog();
+            StartCoroutine("TakeScreenshot");
         }
         if (cause == DisconnectCause.TimeoutDisconnect)
         {

@@ -32,8 +32,8 @@ public class NetworkManager : MonoBehaviour
     }
 
     /// <summary>
-    /// The hosted room lists its name, password and the host's name and rating in the lobby; its type keeps quick
-    /// play rooms out of the lobby's list.
+    /// The hosted room lists its name, its password's hash and the host's name and rating in the lobby; its type keeps
+    /// quick play rooms out of the lobby's list.
     /// </summary>
     public void CreateGame(string serverName, string password)
     {
@@ -43,7 +43,7 @@ public class NetworkManager : MonoBehaviour
 
         RoomOptions roomOptions = new RoomOptions();
         roomOptions.maxPlayers = 2;
-        roomOptions.customRoomProperties = new Hashtable { { "ServerName", serverName }, { "Password", password }, { "Comment", comment.print(false) }, { GAME_TYPE, AppData.GAME_TYPE_HOST_GAME } };
+        roomOptions.customRoomProperties = new Hashtable { { "ServerName", serverName }, { "Password", AppData.HashPassword(password) }, { "Comment", comment.print(false) }, { GAME_TYPE, AppData.GAME_TYPE_HOST_GAME } };
         roomOptions.customRoomPropertiesForLobby = new string[] { "ServerName", "Password", "Comment", GAME_TYPE };
         SetPlayerInfo();
         PhotonNetwork.CreateRoom(null, roomOptions, null);

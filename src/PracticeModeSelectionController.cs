@@ -279,7 +279,7 @@ public class PracticeModeSelectionController : MonoBehaviour {
 				MediumModeTut.GetComponent<Image>().sprite = MediumChosen;
 				RealPracticePlay.SetActive(false);
 				PracticePlayTut.SetActive(true);
-				PracticePlayTut.GetComponent<Animator>().SetBool("play", false);
+				PracticePlayTut.GetComponent<Animator>().SetBool("play", true);
 			}
 			else
 			{

@@ -70,6 +70,7 @@ public class GameSceneTests : GameTest
 
         // The region took the three touching green cells, not the lone one; the CPU answered from its corner.
         Assert.Equal("4", TextOf("Player1Score"));
+        Assert.True(Shown("ColorButtonPanel/Color_Light_Blue") && !Shown("ColorButtonPanel/Color_Light_Blue_Fake"));
         Assert.NotEqual(1, ColorAt(11, 11));
         Assert.Equal(2, ColorAt(2, 0));
         Player.Frames(2);

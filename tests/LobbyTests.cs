@@ -16,11 +16,11 @@ public class LobbyTests : NetworkTest
         Until(() => PhotonNetwork.insideLobby);
     }
 
-    // The other player hosts a room as the Lobby would.
+    // The other player hosts a room as the Lobby would, its password listed as the hash.
     static Peer HostRoom(string server, string password, string name, string type = AppData.GAME_TYPE_HOST_GAME)
     {
         var peer = new Peer();
-        string props = Lobby.Replace("{0}", server).Replace("{1}", password).Replace("{2}", name).Replace("{3}", type);
+        string props = Lobby.Replace("{0}", server).Replace("{1}", AppData.HashPassword(password)).Replace("{2}", name).Replace("{3}", type);
         peer.Send("{\"op\":\"create\",\"name\":null,\"max\":2,\"open\":true,\"visible\":true,\"props\":" + props +
             ",\"lobbyProps\":[\"ServerName\",\"Password\",\"Comment\",\"GameType\"],\"player\":{\"Name\":\"" + name + "\",\"Rating\":1100}}");
         peer.Expect("joined");
@@ -46,7 +46,9 @@ public class LobbyTests : NetworkTest
         peer.Send("{\"op\":\"lobby\"}");
         JsonNode room = peer.Expect("list")["rooms"][0];
         Assert.Equal("Alpha", (string)room["props"]["ServerName"]);
-        Assert.Equal("pw", (string)room["props"]["Password"]);
+        // The lobby's clients never see the password itself.
+        Assert.DoesNotContain("pw", ((string)room["props"]["Password"]).ToLowerInvariant());
+        Assert.NotEmpty((string)room["props"]["Password"]);
         Assert.Equal(AppData.GAME_TYPE_HOST_GAME, (string)room["props"]["GameType"]);
         Assert.Equal("Guest", new JSONObject((string)room["props"]["Comment"]).GetField("Name").str);
 

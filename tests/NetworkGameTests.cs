@@ -113,8 +113,10 @@ public class NetworkGameTests : NetworkTest
         Assert.All(board, t => Assert.Equal((int)t["Color"], ColorAt((int)t["Row"], (int)t["Column"])));
         Sent("ResetChildrenRPC");
 
-        int color = Enumerable.Range(0, 6).First(c => c != ColorAt(0, 0) && c != ColorAt(11, 11));
+        int color = Enumerable.Range(0, 6).First(c => c != ColorAt(0, 0) && c != ColorAt(11, 11)), first = ColorAt(0, 0);
         Click("Color_" + Colors[color]);
+        // The corner's old colour can be picked again: its button is back and its inert copy gone.
+        Assert.True(Shown("ColorButtonPanel/Color_" + Colors[first]) && !Shown("ColorButtonPanel/Color_" + Colors[first] + "_Fake"));
         Assert.Equal(color, (int)Sent("OpponentColorRPC")[0]);
         JsonArray region = JsonNode.Parse((string)Sent("SyncMyMoveRPC")[0]).AsArray();
         Assert.All(region, t => Assert.Equal(color, (int)t["Color"]));
