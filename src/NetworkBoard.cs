@@ -95,20 +95,20 @@ public class NetworkBoard : MonoBehaviour
     /// </summary>
     public void SyncInitBoard(PlayerTest playerController, GameObject[,] board)
     {
-        JSONObject jSONObject = new JSONObject(JSONObject.Type.OBJECT);
+        JSONObject tiles = new JSONObject(JSONObject.Type.OBJECT);
         for (int i = 0; i < this.RowLength; i++)
         {
             for (int j = 0; j < this.ColumnLength; j++)
             {
-                JSONObject jSON = new JSONObject(JSONObject.Type.OBJECT);
-                jSON.AddField("Color", board[i, j].transform.Find("FloodObjectNew").gameObject.GetComponent<FloodObject>().Color);
-                jSON.AddField("Row", i);
-                jSON.AddField("Column", j);
-                jSONObject.Add(jSON);
+                JSONObject tile = new JSONObject(JSONObject.Type.OBJECT);
+                tile.AddField("Color", board[i, j].transform.Find("FloodObjectNew").gameObject.GetComponent<FloodObject>().Color);
+                tile.AddField("Row", i);
+                tile.AddField("Column", j);
+                tiles.Add(tile);
             }
         }
-        Debug.Log(jSONObject.ToString() + " PlayerController: " + playerController);
-        playerController.BoardSync(jSONObject.ToString());
+        Debug.Log(tiles.ToString() + " PlayerController: " + playerController);
+        playerController.BoardSync(tiles.ToString());
     }
 
     /// <summary>
@@ -117,18 +117,18 @@ public class NetworkBoard : MonoBehaviour
     /// </summary>
     public void SyncMyMoveToOpponent(PlayerTest playerController, GameObject[,] board)
     {
-        JSONObject jSONObject = new JSONObject(JSONObject.Type.OBJECT);
+        JSONObject tiles = new JSONObject(JSONObject.Type.OBJECT);
         for (int i = 0; i < playerController.GetChildren().Count; i++)
         {
-            GameObject gameObject = playerController.GetChildren()[i];
-            FloodObject component = gameObject.transform.Find("FloodObjectNew").gameObject.GetComponent<FloodObject>();
-            JSONObject jSON = new JSONObject(JSONObject.Type.OBJECT);
-            jSON.AddField("Color", board[component.GridPosX, component.GridPosY].transform.Find("FloodObjectNew").gameObject.GetComponent<FloodObject>().Color);
-            jSON.AddField("Row", component.GridPosX);
-            jSON.AddField("Column", component.GridPosY);
-            jSONObject.Add(jSON);
+            GameObject child = playerController.GetChildren()[i];
+            FloodObject floodObject = child.transform.Find("FloodObjectNew").gameObject.GetComponent<FloodObject>();
+            JSONObject tile = new JSONObject(JSONObject.Type.OBJECT);
+            tile.AddField("Color", board[floodObject.GridPosX, floodObject.GridPosY].transform.Find("FloodObjectNew").gameObject.GetComponent<FloodObject>().Color);
+            tile.AddField("Row", floodObject.GridPosX);
+            tile.AddField("Column", floodObject.GridPosY);
+            tiles.Add(tile);
         }
-        playerController.SyncMyMoveToOpponent(jSONObject.ToString());
+        playerController.SyncMyMoveToOpponent(tiles.ToString());
     }
 
     public void ChangeBoardColor(PlayerTest playerController, GameObject[,] board)
@@ -310,25 +310,24 @@ public class NetworkBoard : MonoBehaviour
     public void BoardSync(string jsonData)
     {
         Debug.Log(jsonData);
-        JSONObject jSONObject = new JSONObject(jsonData, false);
-        for (int i = 0; i < jSONObject.list.Count; i++)
+        JSONObject tiles = new JSONObject(jsonData, false);
+        for (int i = 0; i < tiles.list.Count; i++)
         {
-            JSONObject jSON = jSONObject.list[i];
-            int num = int.Parse(jSON.GetField("Color").ToString());
+            JSONObject tile = tiles.list[i];
+            int color = int.Parse(tile.GetField("Color").ToString());
             // Mirrors the sender's coordinates through the board centre, so each player sees their
             // own region at the top-left. On a 12x12 board, sender row 0 becomes row 11 and row 3
             // becomes row 8.
-            int num2 = this.RowLength - 1 - int.Parse(jSON.GetField("Row").ToString());
-            int num3 = this.ColumnLength - 1 - int.Parse(jSON.GetField("Column").ToString());
-            bool flag = (bool)jSON.GetField("IsOpponentColor");
+            int row = this.RowLength - 1 - int.Parse(tile.GetField("Row").ToString());
+            int column = this.ColumnLength - 1 - int.Parse(tile.GetField("Column").ToString());
             // Entries whose color or mirrored position falls outside this board are skipped
             // instead of throwing.
-            if (!IsTileInRange(num, num2, num3))
+            if (!IsTileInRange(color, row, column))
             {
                 continue;
             }
-            GetComponent<NetworkBoard>().Board[num2, num3].transform.Find("FloodObjectNew").gameObject.GetComponent<FloodObject>().Color = num;
-            GetComponent<NetworkBoard>().Board[num2, num3].transform.Find("FloodObjectNew").gameObject.GetComponent<Image>().sprite = this.Colors[num];
+            GetComponent<NetworkBoard>().Board[row, column].transform.Find("FloodObjectNew").gameObject.GetComponent<FloodObject>().Color = color;
+            GetComponent<NetworkBoard>().Board[row, column].transform.Find("FloodObjectNew").gameObject.GetComponent<Image>().sprite = this.Colors[color];
         }
         playerController.setOpponentColor(Board[RowLength - 1, ColumnLength - 1].transform.Find("FloodObjectNew").gameObject.GetComponent<FloodObject>().Color);
     }
@@ -350,21 +349,21 @@ public class NetworkBoard : MonoBehaviour
     {
         GetComponent<NetworkGameController>().AudioManager.GetComponent<AudioManager>().PlayeBubbleAudio();
         List<GameObject> syncedList = new List<GameObject>();
-        JSONObject jSONObject = new JSONObject(jsonData, false);
-        for (int i = 0; i < jSONObject.list.Count; i++)
+        JSONObject tiles = new JSONObject(jsonData, false);
+        for (int i = 0; i < tiles.list.Count; i++)
         {
-            JSONObject jSON = jSONObject.list[i];
-            int num = int.Parse(jSON.GetField("Color").ToString());
-            int num2 = this.RowLength - 1 - int.Parse(jSON.GetField("Row").ToString());
-            int num3 = this.ColumnLength - 1 - int.Parse(jSON.GetField("Column").ToString());
-            if (!IsTileInRange(num, num2, num3))
+            JSONObject tile = tiles.list[i];
+            int color = int.Parse(tile.GetField("Color").ToString());
+            int row = this.RowLength - 1 - int.Parse(tile.GetField("Row").ToString());
+            int column = this.ColumnLength - 1 - int.Parse(tile.GetField("Column").ToString());
+            if (!IsTileInRange(color, row, column))
             {
                 continue;
             }
-            GetComponent<NetworkBoard>().Board[num2, num3].transform.Find("FloodObjectNew").gameObject.GetComponent<FloodObject>().Color = num;
-            GetComponent<NetworkBoard>().Board[num2, num3].transform.Find("FloodObjectNew").gameObject.GetComponent<Image>().sprite = this.Colors[num];
-            GetComponent<NetworkBoard>().Board[num2, num3].transform.Find("FloodObjectNew").gameObject.GetComponent<FloodObject>().StartFloodAnimation();
-            syncedList.Add(GetComponent<NetworkBoard>().Board[num2, num3]);
+            GetComponent<NetworkBoard>().Board[row, column].transform.Find("FloodObjectNew").gameObject.GetComponent<FloodObject>().Color = color;
+            GetComponent<NetworkBoard>().Board[row, column].transform.Find("FloodObjectNew").gameObject.GetComponent<Image>().sprite = this.Colors[color];
+            GetComponent<NetworkBoard>().Board[row, column].transform.Find("FloodObjectNew").gameObject.GetComponent<FloodObject>().StartFloodAnimation();
+            syncedList.Add(GetComponent<NetworkBoard>().Board[row, column]);
         }
         // If the game is over, the other client is told first and then this board finishes locally
         // as the caller.

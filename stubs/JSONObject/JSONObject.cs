@@ -113,6 +113,4 @@ public class JSONObject
     }
 
     public override string ToString() { return print(); }
-
-    public static implicit operator bool(JSONObject o) { return (object)o != null; }
 }
