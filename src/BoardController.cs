@@ -62,9 +62,9 @@ public class BoardController : MonoBehaviour
             RowLength = 12;
             ColumnLength = 12;
             AppData.MaxScore = RowLength * ColumnLength;
-            startingMargin = 450f;
-            gameColorMargin = 82.0f;
-            floodObjectScale = 2.08f;
+            startingMargin = AppData.BOARD_SMALL_STARTING_MARGIN;
+            gameColorMargin = AppData.BOARD_SMALL_MARGIN;
+            floodObjectScale = AppData.BOARD_SMALL_SCALE;
             Colors = SmallBoardColors;
         }
         else if (AppData.BoardSize == 1)
@@ -72,9 +72,9 @@ public class BoardController : MonoBehaviour
             RowLength = 18;
             ColumnLength = 18;
             AppData.MaxScore = RowLength * ColumnLength;
-            startingMargin = 460f;
-            gameColorMargin = 54.0f;
-            floodObjectScale = 1.4f;
+            startingMargin = AppData.BOARD_MEDIUM_STARTING_MARGIN;
+            gameColorMargin = AppData.BOARD_MEDIUM_MARGIN;
+            floodObjectScale = AppData.BOARD_MEDIUM_SCALE;
             Colors = MediumBoardColors;
         }
         else if (AppData.BoardSize == 2)
@@ -82,9 +82,9 @@ public class BoardController : MonoBehaviour
             RowLength = 24;
             ColumnLength = 24;
             AppData.MaxScore = RowLength * ColumnLength;
-            startingMargin = 460f;
-            gameColorMargin = 40.0f;
-            floodObjectScale = 1.08f;
+            startingMargin = AppData.BOARD_LARGE_STARTING_MARGIN;
+            gameColorMargin = AppData.BOARD_LARGE_MARGIN;
+            floodObjectScale = AppData.BOARD_LARGE_SCALE;
             Colors = LargeBoardColors;
         }
     }

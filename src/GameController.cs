@@ -118,14 +118,14 @@ public class GameController : MonoBehaviour {
 			count=PlayerPrefs.GetInt("PlayerTip");
 
 			Debug.Log("HasKey - PlayerTip - Just Count - "+count);
-			if (count < 4) {
+			if (count < AppData.PLAYER_TIP_SHOW_NUMBER) {
 				PlayerTip.SetActive(true);
 				
 				count++;
 				
 				PlayerPrefs.SetInt("PlayerTip", count);
 				
-				Invoke ("HidePlayerTips", 3);
+				Invoke ("HidePlayerTips", AppData.PLAYER_TIP_HIDE_IN_SECONDS);
 				Debug.Log ("HasKey - PlayerTip - "+count);
 			}
 		}
@@ -136,7 +136,7 @@ public class GameController : MonoBehaviour {
 			
 			PlayerPrefs.SetInt("PlayerTip", count);
 			
-			Invoke ("HidePlayerTips", 3);
+			Invoke ("HidePlayerTips", AppData.PLAYER_TIP_HIDE_IN_SECONDS);
 			
 			Debug.Log("!HasKey - PlayerTip");
 		}
@@ -224,16 +224,16 @@ public class GameController : MonoBehaviour {
 		Debug.Log("Avatar "+CpuAvatar);
 		Debug.Log("Mode "+AppData.CpuMode);
 		switch (AppData.CpuMode) {
-			case 3:
+			case AppData.EasyMode:
 				CpuAvatar=CpuImages[0];
 				break;
-			case 4:
+			case AppData.MediumMode:
 				CpuAvatar=CpuImages[1];
 				break;
-			case 5:
+			case AppData.HardMode:
 				CpuAvatar=CpuImages[2];
 				break;
-			case 6:
+			case AppData.ExpertMode:
 				CpuAvatar=CpuImages[3];
 				break;
 		}

@@ -426,7 +426,7 @@ public class LobbyController : MonoBehaviour
 		realy = Screen.height;
 		
 		// set the gui matrix
-		matrix = Matrix4x4.TRS(Vector3.zero, Quaternion.identity, new Vector3(realx/1920, realy/1080, 1));
+		matrix = Matrix4x4.TRS(Vector3.zero, Quaternion.identity, new Vector3(realx/AppData.VirtualWidth, realy/AppData.VirtualHeight, 1));
 	}
 
 	//  ------------------------Netowrk Callbacks------------------------------

@@ -60,7 +60,7 @@ public class MenuController : MonoBehaviour {
         if (PlayerPrefs.HasKey("Sound"))
         {
             AppData.SoundState = PlayerPrefs.GetInt("Sound");
-            if (AppData.SoundState == 0)
+            if (AppData.SoundState == AppData.SOUND_IS_OFF)
             {
                 Sound.GetComponent<Image>().sprite = SoundIsOff;
             }
@@ -161,8 +161,8 @@ public class MenuController : MonoBehaviour {
                         // the offset by 25 and asks for the following page with this same handler.
                         // For example, offsets 25, 50, 75 are requested until a page has no
                         // "next".
-                        AppData.FacebookFriendsOffset += 25;
-                        string query = "me/friends?limit=" + 25 + "&offset=" + AppData.FacebookFriendsOffset;
+                        AppData.FacebookFriendsOffset += AppData.FACEBOOK_FRIENDS_LIMIT;
+                        string query = "me/friends?limit=" + AppData.FACEBOOK_FRIENDS_LIMIT + "&offset=" + AppData.FacebookFriendsOffset;
                         FB.API(query, HttpMethod.GET, OnFriendsGetDone);
                     }
                     else
@@ -349,15 +349,15 @@ public class MenuController : MonoBehaviour {
 
         // Any value other than 1 counts as off, so the toggle switches it to on. The button sound
         // plays only after sound is turned on.
-        if (AppData.SoundState == 1)
+        if (AppData.SoundState == AppData.SOUND_IS_ON)
         {
             // No Sound
-            AppData.SoundState = 0;
+            AppData.SoundState = AppData.SOUND_IS_OFF;
             Sound.GetComponent<Image>().sprite = SoundIsOff;
         }
         else
         {
-            AppData.SoundState = 1;
+            AppData.SoundState = AppData.SOUND_IS_ON;
             // With Sound
             Sound.GetComponent<Image>().sprite = SoundIsOn;
             AudioManager.GetComponent<AudioManager>().PlayButtonAudio();

@@ -58,9 +58,9 @@ public class NetworkBoard : MonoBehaviour
             RowLength = 12;
             ColumnLength = 12;
             AppData.MaxScore = RowLength * ColumnLength;
-            startingMargin = 450;
-            gameColorMargin = 82;
-            floodObjectScale = 2.08f;
+            startingMargin = AppData.BOARD_SMALL_STARTING_MARGIN;
+            gameColorMargin = AppData.BOARD_SMALL_MARGIN;
+            floodObjectScale = AppData.BOARD_SMALL_SCALE;
             Colors = LargeBoardColors;
         }
         //if the board size is medium
@@ -70,9 +70,9 @@ public class NetworkBoard : MonoBehaviour
             RowLength = 18;
             ColumnLength = 18;
             AppData.MaxScore = RowLength * ColumnLength;
-            startingMargin = 460;
-            gameColorMargin = 54;
-            floodObjectScale = 1.4f;
+            startingMargin = AppData.BOARD_MEDIUM_STARTING_MARGIN;
+            gameColorMargin = AppData.BOARD_MEDIUM_MARGIN;
+            floodObjectScale = AppData.BOARD_MEDIUM_SCALE;
             Colors = MeidumBoadColors;
         }
         //if the board size is large
@@ -82,9 +82,9 @@ public class NetworkBoard : MonoBehaviour
             RowLength = 24;
             ColumnLength = 24;
             AppData.MaxScore = RowLength * ColumnLength;
-            startingMargin = 460;
-            gameColorMargin = 40;
-            floodObjectScale = 1.08f;
+            startingMargin = AppData.BOARD_LARGE_STARTING_MARGIN;
+            gameColorMargin = AppData.BOARD_LARGE_MARGIN;
+            floodObjectScale = AppData.BOARD_LARGE_SCALE;
             Colors = LargeBoardColors;
         }
     }

@@ -95,7 +95,7 @@ public class PracticeModeSelectionController : MonoBehaviour {
 		AppData.BoardSize = 0;
 
 		// Default CPU Modes
-		AppData.CpuMode = 3;
+		AppData.CpuMode = AppData.EasyMode;
 
 		// If there are no saved modes in PlayerPrefs, skip
 		if(AppData.isTutorial() == false
@@ -140,25 +140,25 @@ public class PracticeModeSelectionController : MonoBehaviour {
 
 		switch(cpuMode)
 		{
-			case 3:
+			case AppData.EasyMode:
 				EasyMode.GetComponent<Image>().sprite = EasyChosen;
 				MediumMode.GetComponent<Image>().sprite = MediumNotChosen;
 				HardMode.GetComponent<Image>().sprite = HardNotChosen;
 				ExpertMode.GetComponent<Image>().sprite = ExpertNotChosen;
 				break;
-			case 4:
+			case AppData.MediumMode:
 				EasyMode.GetComponent<Image>().sprite = EasyNotChosen;
 				MediumMode.GetComponent<Image>().sprite = MediumChosen;
 				HardMode.GetComponent<Image>().sprite = HardNotChosen;
 				ExpertMode.GetComponent<Image>().sprite = ExpertNotChosen;
 				break;
-			case 5:
+			case AppData.HardMode:
 				EasyMode.GetComponent<Image>().sprite = EasyNotChosen;
 				MediumMode.GetComponent<Image>().sprite = MediumNotChosen;
 				HardMode.GetComponent<Image>().sprite = HardChosen;
 				ExpertMode.GetComponent<Image>().sprite = ExpertNotChosen;
 				break;
-			case 6:
+			case AppData.ExpertMode:
 				EasyMode.GetComponent<Image>().sprite = EasyNotChosen;
 				MediumMode.GetComponent<Image>().sprite = MediumNotChosen;
 				HardMode.GetComponent<Image>().sprite = HardNotChosen;
@@ -262,7 +262,7 @@ public class PracticeModeSelectionController : MonoBehaviour {
 		print ("ObjectName: " + ObjectName);
 		if (ObjectName == EasyMode.name)
 		{
-			AppData.CpuMode = 3;
+			AppData.CpuMode = AppData.EasyMode;
 			EasyMode.GetComponent<Image>().sprite = EasyChosen;
 			MediumMode.GetComponent<Image>().sprite = MediumNotChosen;
 			HardMode.GetComponent<Image>().sprite = HardNotChosen;
@@ -274,7 +274,7 @@ public class PracticeModeSelectionController : MonoBehaviour {
 			// the last guided step is pressing Play.
 			if (AppData.isTutorial())
 			{
-				AppData.CpuMode = 4;
+				AppData.CpuMode = AppData.MediumMode;
 				MediumModeTut.GetComponent<Animator>().SetBool("play", false);
 				MediumModeTut.GetComponent<Image>().sprite = MediumChosen;
 				RealPracticePlay.SetActive(false);
@@ -283,7 +283,7 @@ public class PracticeModeSelectionController : MonoBehaviour {
 			}
 			else
 			{
-				AppData.CpuMode = 4;
+				AppData.CpuMode = AppData.MediumMode;
 				EasyMode.GetComponent<Image>().sprite = EasyNotChosen;
 				MediumMode.GetComponent<Image>().sprite = MediumChosen;
 				HardMode.GetComponent<Image>().sprite = HardNotChosen;
@@ -293,7 +293,7 @@ public class PracticeModeSelectionController : MonoBehaviour {
 		}
 		else if (ObjectName == HardMode.name)
 		{
-			AppData.CpuMode = 5;
+			AppData.CpuMode = AppData.HardMode;
 			EasyMode.GetComponent<Image>().sprite = EasyNotChosen;
 			MediumMode.GetComponent<Image>().sprite = MediumNotChosen;
 			HardMode.GetComponent<Image>().sprite = HardChosen;
@@ -301,7 +301,7 @@ public class PracticeModeSelectionController : MonoBehaviour {
 		}
 		else if (ObjectName == ExpertMode.name)
 		{
-			AppData.CpuMode = 6;
+			AppData.CpuMode = AppData.ExpertMode;
 			EasyMode.GetComponent<Image>().sprite = EasyNotChosen;
 			MediumMode.GetComponent<Image>().sprite = MediumNotChosen;
 			HardMode.GetComponent<Image>().sprite = HardNotChosen;
