@@ -151,7 +151,7 @@ public class AppData : MonoBehaviour
     /// <summary>
     /// A 24 by 24 board gives 576 cells.
     /// </summary>
-    public static int MaxScore = (int)(24 * 24);
+    public static int MaxScore = 24 * 24;
 
     public static int SinglePlayerMode = 0;
 
@@ -200,7 +200,7 @@ public class AppData : MonoBehaviour
 
     public static void cannotPickOpponentsColorNotify()
     {
-        GameObject test = (GameObject)Instantiate(Resources.Load("invalid"));
+        Instantiate(Resources.Load("invalid"));
     }
 
     /// <summary>
@@ -212,9 +212,9 @@ public class AppData : MonoBehaviour
     {
         // Expected score of A against B, between 0 and 1; a 400-point gap gives about 0.91 for the
         // stronger side.
-        float winner = 1f / (1 + Mathf.Pow(10f, ((ratingB - ratingA) / 400f)));
+        float expectedScore = 1f / (1 + Mathf.Pow(10f, ((ratingB - ratingA) / 400f)));
 
-        return (int)(ratingA + 32 * (win - winner));
+        return (int)(ratingA + 32 * (win - expectedScore));
     }
 
     /// <summary>

@@ -127,10 +127,10 @@ public class FBController : MonoBehaviour {
 		refresh = true;
 	}
 
-	void OnFail(string p)
+	void OnFail(string error)
 	{
-		Debug.Log(p);
-		messageText = p;
+		Debug.Log(error);
+		messageText = error;
 		refresh = true;
 	}
 
